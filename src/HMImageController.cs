@@ -1,0 +1,4 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public delegate void HMImageClosedCallback(HMImageController imageController, bool clicked);
