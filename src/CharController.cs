@@ -50,14 +50,14 @@ public class CharController : MonoBehaviour {
 	// Update is called once per frame
 	protected void Update () {
 		// The firstStart flag skips movement for exactly one frame, then is cleared for good.
-		if (Singleton<Toolbox>.Instance.statePersister.gameState == Constants.GameState.Game && !firstStart)
+		if (Singleton<Toolbox>.Instance.statePersister.gameState == Constants.GameState.GameRunning && !firstStart)
 			MoveCharacter();
 		firstStart = false;
 	}
 
 	public void ChangeDirection() {
 		movingDirection *= -1;
-		if (Singleton<Toolbox>.Instance.statePersister.gameState == Constants.GameState.Game) {
+		if (Singleton<Toolbox>.Instance.statePersister.gameState == Constants.GameState.GameRunning) {
 			PlayChangeDirectionSound();
 			// Direction 1 maps to RunUp and -1 to RunDown; other values change no animation.
 			if (movingDirection == 1)

@@ -32,7 +32,7 @@ public class ReplayingCharController : CharController {
 		base.Update ();
 		_timeFromStart += Time.deltaTime;
 		// At most one tap is consumed per frame, so taps closer together than a frame fall behind.
-		if (_sp.gameState == Constants.GameState.Game && userTapsTime.Count > 0 && _timeFromStart >= userTapsTime [0]) {
+		if (_sp.gameState == Constants.GameState.GameRunning && userTapsTime.Count > 0 && _timeFromStart >= userTapsTime [0]) {
 			ChangeDirection ();
 			userTapsTime.RemoveAt (0);
 		}

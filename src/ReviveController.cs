@@ -34,13 +34,13 @@ public class ReviveController : MonoBehaviour {
 
 	private void OnEnable() {
 		// Subscribed while enabled; OnDisable unsubscribes, with a null check for shutdown order.
-		Singleton<HM.AdsManagerSingleton.AdsManager>.Instance.OnPlaceFinished += VideoShowdSuccessfully;
+		Singleton<ELBELIA.AdsManagerSingleton.AdsManager>.Instance.OnPlaceFinished += VideoShowdSuccessfully;
 		_exiting = false;
 	}
 
 	private void OnDisable() {
-		if (Singleton<HM.AdsManagerSingleton.AdsManager>.Instance != null)
-			Singleton<HM.AdsManagerSingleton.AdsManager>.Instance.OnPlaceFinished -= VideoShowdSuccessfully;
+		if (Singleton<ELBELIA.AdsManagerSingleton.AdsManager>.Instance != null)
+			Singleton<ELBELIA.AdsManagerSingleton.AdsManager>.Instance.OnPlaceFinished -= VideoShowdSuccessfully;
 	}
 
 	public void ResetTryesNumber() {
@@ -73,7 +73,7 @@ public class ReviveController : MonoBehaviour {
 			reviveCaption.SetActive (true);
 			gameoverCaption.SetActive (false);
 			payCoinsCostText.text = _coinsToRevive.ToString ();
-			watchADButton.gameObject.SetActive (Singleton<HM.AdsManagerSingleton.AdsManager>.Instance.IsAdAvailable("p_watch_video"));
+			watchADButton.gameObject.SetActive (Singleton<ELBELIA.AdsManagerSingleton.AdsManager>.Instance.IsAdAvailable("p_watch_video"));
 			if (watchADButton.gameObject.activeSelf)
 				_buttonsNumber++;
 			payCoinsButton.gameObject.SetActive (true);
@@ -133,7 +133,7 @@ public class ReviveController : MonoBehaviour {
 			return;
 		Singleton<Toolbox>.Instance.soundManager.PlayButtonSound ();
 		// This does not set _exiting; the revive happens only when the ad-finished event arrives.
-		if (Singleton<HM.AdsManagerSingleton.AdsManager>.Instance.IsAdAvailable("p_watch_video") && Singleton<HM.AdsManagerSingleton.AdsManager>.Instance.StartAdAtPlace("p_watch_video")) {
+		if (Singleton<ELBELIA.AdsManagerSingleton.AdsManager>.Instance.IsAdAvailable("p_watch_video") && Singleton<ELBELIA.AdsManagerSingleton.AdsManager>.Instance.StartAdAtPlace("p_watch_video")) {
 		}
 	}
 

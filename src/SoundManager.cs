@@ -59,7 +59,7 @@ public class SoundManager : MonoBehaviour {
 	}
 
     void Update() {
-        if (_statePersister.gameState == GameState.GAMING) {
+        if (_statePersister.gameState == Constants.GameState.GameRunning) {
             // Counts down only while gaming, so any other state freezes the timer where it stands.
             _timeToEvilSound -= Time.deltaTime;
             if (_timeToEvilSound < 0f) {

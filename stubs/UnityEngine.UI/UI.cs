@@ -1,0 +1,64 @@
+// Stand-in for Unity UI (UnityEngine.UI): the graphics, layout and scroll components that the
+// scripts set and read. Nothing is drawn.
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+	public class Graphic : Behaviour
+	{
+		public Color color = Color.white;
+		public Material material;
+	}
+
+	public class Image : Graphic
+	{
+		public Sprite sprite;
+		public float fillAmount = 1f;
+	}
+
+	public class Text : Graphic
+	{
+		public string text = string.Empty;
+	}
+
+	public class Button : Behaviour
+	{
+		public bool interactable = true;
+	}
+
+	public class CanvasScaler : Behaviour { }
+
+	public class HorizontalLayoutGroup : Behaviour
+	{
+		public float spacing;
+		public RectOffset padding = new RectOffset();
+	}
+
+	public class ScrollRect : Behaviour
+	{
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+		private Vector2 _normalizedPosition;
+		public Vector2 velocity;
+		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+
+		public Vector2 normalizedPosition
+		{
+			get { return _normalizedPosition; }
+			set
+			{
+				if (value == _normalizedPosition) return;
+				_normalizedPosition = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+
+		public float horizontalNormalizedPosition
+		{
+			get { return _normalizedPosition.x; }
+			set { normalizedPosition = new Vector2(value, _normalizedPosition.y); }
+		}
+
+		public void StopMovement() { velocity = Vector2.zero; }
+	}
+}
