@@ -17,8 +17,41 @@ public abstract class World : IDisposable
 	protected World()
 	{
 		Host.DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Host.SetScreen(1080, 1920);
 		Host.Reset();
 		Console.SetOut(_output);
+	}
+
+	/// <summary>
+	/// A new object with a T on it, its fields set before it wakes, as a scene sets them.
+	/// </summary>
+	protected static T Make<T>(Action<T> set = null, bool ui = false) where T : Component
+	{
+		T c = null;
+		Host.Build(() =>
+		{
+			GameObject go = ui ? new GameObject(typeof(T).Name, typeof(RectTransform)) : new GameObject(typeof(T).Name);
+			c = go.AddComponent<T>();
+			if (set != null) set(c);
+		});
+		return c;
+	}
+
+	protected static Camera MainCamera()
+	{
+		Camera cam = Make<Camera>(c => c.tag = "MainCamera");
+		cam.transform.position = new Vector3(0f, 0f, -10f);
+		return cam;
+	}
+
+	/// <summary>
+	/// A test script that records the messages it gets.
+	/// </summary>
+	protected class Recorder : MonoBehaviour
+	{
+		public readonly System.Collections.Generic.List<string> got = new System.Collections.Generic.List<string>();
+		void First() { got.Add("First"); }
+		void Second() { got.Add("Second"); }
 	}
 
 	protected string Output { get { return _output.ToString(); } }
