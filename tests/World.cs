@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -52,6 +53,37 @@ public abstract class World : IDisposable
 		public readonly System.Collections.Generic.List<string> got = new System.Collections.Generic.List<string>();
 		void First() { got.Add("First"); }
 		void Second() { got.Add("Second"); }
+	}
+
+	/// <summary>
+	/// Starts the game as the example does: the preloader, then the game scene, on a server that
+	/// knows nobody yet unless keepServer.
+	/// </summary>
+	protected static void StartGame(bool keepServer = false)
+	{
+		if (!keepServer) Parse.ParseServer.Clear();
+		Scenes.Register();
+		Host.LoadScene("Preloader");
+		Host.Run(0.5f);
+	}
+
+	/// <summary>
+	/// Closes the game and starts it again, with the saved data and the server kept.
+	/// </summary>
+	protected static void Restart()
+	{
+		Host.Reset();
+		StartGame(true);
+	}
+
+	protected static StatePersister Sp { get { return Toolbox.Instance.statePersister; } }
+	protected static UIManager Ui { get { return Object.FindObjectOfType<UIManager>(); } }
+
+	protected static void Press(string obj, string method, object arg = null)
+	{
+		if (arg == null) GameObject.Find(obj).SendMessage(method);
+		else GameObject.Find(obj).SendMessage(method, arg);
+		Host.Frame();
 	}
 
 	protected string Output { get { return _output.ToString(); } }

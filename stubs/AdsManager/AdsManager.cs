@@ -14,6 +14,9 @@ namespace ELBELIA.AdsManagerSingleton
 
 		public static AdsManager Instance { get { return FindObjectOfType<AdsManager>(); } }
 
+		// The plug-in's manager lives through scene loads.
+		void Awake() { DontDestroyOnLoad(gameObject); }
+
 		// For the host: the place has no ad.
 		public void RemoveAd(string place) { _removed.Add(place); }
 

@@ -43,6 +43,11 @@ namespace UnityEngine
 		// set before the first Awake.
 		internal static void Build(Action build)
 		{
+			if (_deferred != null)
+			{
+				build();
+				return;
+			}
 			_deferred = new List<Component>();
 			try { build(); }
 			finally
@@ -97,7 +102,8 @@ namespace UnityEngine
 							found[m.GetParameters().Length] = m;
 				_methods[key] = found;
 			}
-			return hasArg ? found[1] ?? found[0] : found[0];
+			if (hasArg) return found[1] ?? found[0];
+			return found[0] ?? (found[1] != null && found[1].GetParameters()[0].HasDefaultValue ? found[1] : null);
 		}
 
 		// Calls a message by name, as Unity does: private methods too, the most derived declaration.
@@ -106,10 +112,12 @@ namespace UnityEngine
 			if (!(c is MonoBehaviour)) return false;
 			MethodInfo m = Find(c.GetType(), name, hasArg);
 			if (m == null) return false;
+			ParameterInfo[] ps = m.GetParameters();
 			object result;
 			try
 			{
-				result = m.Invoke(c, m.GetParameters().Length == 1 ? new[] { Convert(arg, m.GetParameters()[0].ParameterType) } : null);
+				// A message without a value fills an optional parameter with its default.
+				result = m.Invoke(c, ps.Length == 0 ? null : new[] { hasArg ? Convert(arg, ps[0].ParameterType) : ps[0].DefaultValue });
 			}
 			catch (TargetInvocationException e)
 			{
@@ -124,7 +132,7 @@ namespace UnityEngine
 		private static object Convert(object arg, Type type)
 		{
 			if (arg == null || type.IsInstanceOfType(arg)) return arg;
-			return System.Convert.ChangeType(arg, type);
+			return System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		internal static void Send(GameObject go, string name, object arg, bool hasArg)
