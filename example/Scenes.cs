@@ -240,7 +240,10 @@ public static class Scenes
 		um.newBest = Obj("NewBest", ui, true, false);
 
 		// Revive node.
-		ReviveController rc = Add<ReviveController>("ReviveController", ui);
+		ReviveController rc = Add<ReviveController>("ReviveController", ui, true, false);
+		ReviveScreenSwitch revive = uiObj.AddComponent<ReviveScreenSwitch>();
+		revive.uiAnimator = um.uiAnimator;
+		revive.reviveNode = rc.gameObject;
 		um.reviveController = rc;
 		rc.uiManager = um;
 		rc.watchADButton = Add<Button>("WatchAdButton", rc.transform);

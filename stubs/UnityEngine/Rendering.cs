@@ -2,6 +2,7 @@
 // animators and 2D colliders. Nothing is drawn and no clip plays: each keeps the state that the
 // scripts set and read.
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
@@ -156,10 +157,58 @@ namespace UnityEngine
 		public bool isTrigger = true;
 	}
 
+	// Trigger contacts, as 2D physics reports them for trigger colliders: each frame, boxes that
+	// begin to overlap get OnTriggerEnter2D on both objects, each with the other's collider, and
+	// boxes that stop overlapping get OnTriggerExit2D. No forces, no solver.
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size = Vector2.one;
 		public Vector2 offset;
+
+		private static List<KeyValuePair<BoxCollider2D, BoxCollider2D>> _touching = new List<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
+
+		static BoxCollider2D() { World.Physics += Step; }
+
+		private bool Live { get { return !destroyed && enabled && awoken && gameObject.activeInHierarchy; } }
+
+		private Bounds Box
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale;
+				return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), 0f));
+			}
+		}
+
+		private static bool Overlap(BoxCollider2D a, BoxCollider2D b)
+		{
+			Bounds x = a.Box, y = b.Box;
+			return x.min.x < y.max.x && y.min.x < x.max.x && x.min.y < y.max.y && y.min.y < x.max.y;
+		}
+
+		private static void Step()
+		{
+			List<BoxCollider2D> live = World.Live().SelectMany(g => g.components.OfType<BoxCollider2D>()).Where(c => c.Live).ToList();
+			List<KeyValuePair<BoxCollider2D, BoxCollider2D>> now = new List<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
+			for (int i = 0; i < live.Count; i++)
+				for (int j = i + 1; j < live.Count; j++)
+					if (live[i].gameObject != live[j].gameObject && Overlap(live[i], live[j]))
+						now.Add(new KeyValuePair<BoxCollider2D, BoxCollider2D>(live[i], live[j]));
+			List<KeyValuePair<BoxCollider2D, BoxCollider2D>> before = _touching;
+			_touching = now;
+			foreach (KeyValuePair<BoxCollider2D, BoxCollider2D> p in before.Where(p => !now.Contains(p)))
+				Report(p, "OnTriggerExit2D");
+			foreach (KeyValuePair<BoxCollider2D, BoxCollider2D> p in now.Where(p => !before.Contains(p)))
+				Report(p, "OnTriggerEnter2D");
+		}
+
+		private static void Report(KeyValuePair<BoxCollider2D, BoxCollider2D> pair, string message)
+		{
+			foreach (Component c in pair.Key.gameObject.components.ToList())
+				if (!pair.Key.destroyed) World.Call(c, message, pair.Value, true);
+			foreach (Component c in pair.Value.gameObject.components.ToList())
+				if (!pair.Value.destroyed) World.Call(c, message, pair.Key, true);
+		}
 	}
 
 	public class RectOffset
