@@ -37,6 +37,28 @@ public static class Program
 		}
 	}
 
+	/// <summary>
+	/// What a finger does on the shop's character list: it takes hold, drags the list to x over a
+	/// tenth of a second and lets go, leaving the list its speed; the drag events reach
+	/// ScrollController as the scene's event trigger sends them.
+	/// </summary>
+	public static void Swipe(float x)
+	{
+		GameObject list = GameObject.Find("ScrollController");
+		UnityEngine.UI.ScrollRect rect = list.GetComponent<UnityEngine.UI.ScrollRect>();
+		list.SendMessage("OnDragInit");
+		list.SendMessage("OnDragStart");
+		float from = rect.horizontalNormalizedPosition;
+		for (int i = 1; i <= 6; i++)
+		{
+			rect.horizontalNormalizedPosition = from + (x - from) * i / 6f;
+			Host.Frame();
+		}
+		rect.velocity = new Vector2((from - x) * 600f, 0f);
+		list.SendMessage("OnDragEnd");
+		Host.Run(2f);
+	}
+
 	private static void Run(string[] words)
 	{
 		switch (words[0])
@@ -56,6 +78,9 @@ public static class Program
 				if (words.Length > 3) target.SendMessage(words[2], words[3]);
 				else target.SendMessage(words[2]);
 				Host.Frame();
+				break;
+			case "scroll":
+				Swipe(float.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
 			default:
 				throw new ArgumentException("commands: tap [button], wait SECONDS, press OBJECT METHOD [ARG], scroll X, quit");

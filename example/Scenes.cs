@@ -102,7 +102,14 @@ public static class Scenes
 		GameObject iap = Obj("InAppManager");
 		InAppVerifier verifier = iap.AddComponent<InAppVerifier>();
 		Set(verifier, "_pm", parse);
-		Set(iap.AddComponent<InAppManager>(), "_verifier", verifier);
+		InAppManager inApp = iap.AddComponent<InAppManager>();
+		Set(inApp, "_verifier", verifier);
+		// The store's price list.
+		for (int i = 1; i <= 3; i++)
+			UnityEngine.Purchasing.StandInStore.Prices[inApp.kCoinsIAPProductIDPrefix + i] = 2m * i - 1.01m;
+		for (int i = 1; i <= 4; i++)
+			UnityEngine.Purchasing.StandInStore.Prices[inApp.kCharIAPProductIDPrefix + i] = 1.99m;
+		UnityEngine.Purchasing.StandInStore.Prices[inApp.kUnlockAllProductID] = 6.99m;
 
 		// GameCenterManager does not keep itself through loads, so it sits on a manager that does.
 		GameCenterManager gcm = iap.AddComponent<GameCenterManager>();

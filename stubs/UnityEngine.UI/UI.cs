@@ -34,12 +34,15 @@ namespace UnityEngine.UI
 		public RectOffset padding = new RectOffset();
 	}
 
-	public class ScrollRect : Behaviour
+	// The position moves as the host's swipe sets it; the velocity that a swipe leaves behind dies
+	// away as Unity's inertia does.
+	public class ScrollRect : MonoBehaviour
 	{
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
 
 		private Vector2 _normalizedPosition;
 		public Vector2 velocity;
+		public float decelerationRate = 0.135f;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
 		public Vector2 normalizedPosition
@@ -60,5 +63,11 @@ namespace UnityEngine.UI
 		}
 
 		public void StopMovement() { velocity = Vector2.zero; }
+
+		void Update()
+		{
+			velocity *= Mathf.Pow(decelerationRate, Time.deltaTime);
+			if (velocity.magnitude < 1f) velocity = Vector2.zero;
+		}
 	}
 }
