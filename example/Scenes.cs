@@ -11,8 +11,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class Scenes
 {
-	public static readonly string[] LeaderboardNames = { "BestScore" };
-
 	public static void Register()
 	{
 		Host.RegisterScene("Preloader", BuildPreloader);
@@ -113,7 +111,7 @@ public static class Scenes
 
 		// GameCenterManager does not keep itself through loads, so it sits on a manager that does.
 		GameCenterManager gcm = iap.AddComponent<GameCenterManager>();
-		Set(gcm, "_leaderboards", new[] { new GameCenterManager.Leaderboard { name = LeaderboardNames[0], androidID = GPGSIds.leaderboard_best_score } });
+		Set(gcm, "_leaderboards", new[] { new GameCenterManager.Leaderboard { name = nameof(GPGSIds.leaderboard_best_score), androidID = GPGSIds.leaderboard_best_score } });
 
 		Add<AdsManager>("AdsManager", null, false);
 		Add<NextSceneLoader>("NextSceneLoader", null, false).sceneToLoad = "Game";

@@ -28,6 +28,12 @@ public class GameCenterManager : MonoBehaviour
 	{
 		Singleton<Toolbox>.Instance.gameCenterManager = this;
 	}
+
+	private void Start()
+	{
+		InitPlatform();
+		Authenticate((success, message) => MyDebug.Log("GCM: Authenticated " + success + " " + message));
+	}
 	
 	public void InitPlatform()
 	{

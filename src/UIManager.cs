@@ -204,6 +204,7 @@ public class UIManager : MonoBehaviour
             _sp.BestScore = currentScore;
             Invoke("AnimateNewBest", 0.5f);
         }
+        Toolbox.Instance.gameCenterManager.ReportScore(nameof(GPGSIds.leaderboard_best_score), currentScore);
 
         // The earn button is shown only when a rewarded video can actually start; the reward
         // itself is paid in VideoShowedSuccessfully.

@@ -9,13 +9,18 @@ namespace GooglePlayGames
 {
 	public class PlayGamesPlatform : ISocialPlatform, ILocalUser
 	{
-		private static readonly PlayGamesPlatform _instance = new PlayGamesPlatform();
-		private readonly Dictionary<string, long> _boards = new Dictionary<string, long>();
+		// The service's boards outlive the game; who is signed in does not.
+		private static readonly Dictionary<string, long> _boards = new Dictionary<string, long>();
 		private bool _signedIn;
 
 		public static bool DebugLogEnabled { get; set; }
-		public static PlayGamesPlatform Instance { get { return _instance; } }
-		public static PlayGamesPlatform Activate() { Social.Active = _instance; return _instance; }
+
+		public static PlayGamesPlatform Activate()
+		{
+			PlayGamesPlatform platform = new PlayGamesPlatform();
+			Social.Active = platform;
+			return platform;
+		}
 
 		public ILocalUser localUser { get { return this; } }
 		public bool authenticated { get { return _signedIn; } }

@@ -68,6 +68,7 @@ namespace UnityEngine
 			GUI.labels.Clear();
 			PlayerPrefs.Reload();
 			Debug.isDebugBuild = true;
+			Social.Active = new SocialPlatforms.NoPlatform();
 		}
 	}
 }
