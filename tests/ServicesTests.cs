@@ -14,9 +14,9 @@ public class ServicesTests : World
 		base.Dispose();
 	}
 
-	private static void EndRound()
+	private static void EndRound(bool play = true)
 	{
-		Press("UIManager", "PlayButtonPressed");
+		if (play) Press("UIManager", "PlayButtonPressed");
 		Host.Press(1);
 		Host.Frame();
 		Host.Release(1);
@@ -35,11 +35,7 @@ public class ServicesTests : World
 		Press("UIManager", "LeadersButtonPressed");
 		Assert.DoesNotContain("Leaderboard", Output);
 		for (int i = 0; i < 150 && Object.FindObjectOfType<GameManager>().currentScore < 1; i++) Host.Frame();
-		Host.Press(1);
-		Host.Frame();
-		Host.Release(1);
-		Host.Run(0.6f);
-		Press("ReviveController", "ExitButtonPressed");
+		EndRound(play: false);
 		EndRound();
 
 		Press("UIManager", "LeadersButtonPressed");

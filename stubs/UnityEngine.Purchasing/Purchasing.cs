@@ -33,13 +33,11 @@ namespace UnityEngine.Purchasing
 		public ProductMetadata metadata;
 		public string receipt;
 		public string transactionID;
-		public bool hasReceipt { get { return receipt != null; } }
 	}
 
 	public class ProductCollection
 	{
 		internal readonly List<Product> list = new List<Product>();
-		public Product[] all { get { return list.ToArray(); } }
 		public Product WithID(string id) { return list.FirstOrDefault(p => p.definition.id == id); }
 	}
 

@@ -21,10 +21,7 @@ namespace UnityEngine.UI
 		public string text = string.Empty;
 	}
 
-	public class Button : Behaviour
-	{
-		public bool interactable = true;
-	}
+	public class Button : Behaviour { }
 
 	public class CanvasScaler : Behaviour { }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public Color backgroundColor;
 
 		public static Camera main
@@ -132,7 +131,6 @@ namespace UnityEngine
 	{
 		private bool _playing;
 		public bool isStopped { get { return !_playing; } }
-		public bool isPlaying { get { return _playing; } }
 		public void Play() { _playing = true; }
 		public void Stop() { _playing = false; }
 	}
@@ -152,10 +150,7 @@ namespace UnityEngine
 		public int GetInteger(string name) { object v; return _parameters.TryGetValue(name, out v) ? (int)v : 0; }
 	}
 
-	public class Collider2D : Behaviour
-	{
-		public bool isTrigger = true;
-	}
+	public class Collider2D : Behaviour { }
 
 	// Trigger contacts, as 2D physics reports them for trigger colliders: each frame, boxes that
 	// begin to overlap get OnTriggerEnter2D on both objects, each with the other's collider, and

@@ -180,7 +180,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return _request.IsCompleted; } }
 		public string text { get { return _request.IsCompletedSuccessfully ? _request.Result : string.Empty; } }
-		public string error { get { return _request.IsFaulted ? _request.Exception.InnerException.Message : null; } }
 	}
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
