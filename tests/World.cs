@@ -14,10 +14,11 @@ public abstract class World : IDisposable
 {
 	private readonly StringWriter _output = new StringWriter();
 	private readonly TextWriter _stdout = Console.Out;
+	private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
 	protected World()
 	{
-		Host.DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Host.DataPath = _dataPath;
 		Host.SetScreen(1080, 1920);
 		Host.Reset();
 		Console.SetOut(_output);
@@ -90,5 +91,9 @@ public abstract class World : IDisposable
 
 	protected void ClearOutput() { _output.GetStringBuilder().Clear(); }
 
-	public virtual void Dispose() { Console.SetOut(_stdout); }
+	public virtual void Dispose()
+	{
+		Console.SetOut(_stdout);
+		if (Directory.Exists(_dataPath)) Directory.Delete(_dataPath, true);
+	}
 }
