@@ -110,8 +110,8 @@ public class BitmapText : MonoBehaviour
 
 				newCharObj.transform.parent = transform;
 
-				// These are world-space bounds, so the width already includes scale.
-				float charWidth = newCharObj.GetComponent<SpriteRenderer>().bounds.size.x;
+				// World-space bounds, brought into this object's local space as the positions are.
+				float charWidth = newCharObj.GetComponent<SpriteRenderer>().bounds.size.x / transform.lossyScale.x;
 
 				newCharObj.transform.localPosition = new Vector3(_allWidth + charWidth/2, 0,0);
 

@@ -35,6 +35,7 @@ public class CameraColorTo : MonoBehaviour
             }
             else
             {
+                _camera.backgroundColor = _destColor;
                 _changingColor = false;
             }
 
@@ -44,8 +45,8 @@ public class CameraColorTo : MonoBehaviour
 
 
     /// <summary>
-    /// Does nothing until Start has cached the camera. A zero duration sets the colour at once, and
-    /// a new call restarts from whatever colour is showing.
+    /// Does nothing until Start has cached the camera. A zero duration sets the colour at once and
+    /// stops a running fade, and a new call restarts from whatever colour is showing.
     /// </summary>
     public void ChangeCameraColorTo(Color c, float duration)
     {
@@ -54,6 +55,7 @@ public class CameraColorTo : MonoBehaviour
         if (duration == 0)
         {
            GetComponent<Camera>().backgroundColor = c;       
+           _changingColor = false;
            return;
         }
         

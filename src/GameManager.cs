@@ -108,7 +108,7 @@ public class GameManager : MonoBehaviour
                 Touched();
             }
 
-            if (Input.GetMouseButton(1))
+            if (Debug.isDebugBuild && Input.GetMouseButton(1))
             {
                 Die();
             }

@@ -83,7 +83,7 @@ public class ObjectAppear : MonoBehaviour {
 			iTween.MoveBy (innerSprite, iTween.Hash ("y", d1, "time", t1, "easetype", "easeOutQuad"));
 			// The second move is delayed by t1 so it starts after the first: 0.2 up over 0.1s,
 			// then 0.2 down, ending where it began.
-			iTween.MoveBy (innerSprite, iTween.Hash ("y", -d1, "time", t1, "easetype", "easeInQuad", "delay", t1, "oncomplete", "DisableAnimatingFlag"));
+			iTween.MoveBy (innerSprite, iTween.Hash ("y", -d1, "time", t1, "easetype", "easeInQuad", "delay", t1, "oncomplete", "DisableAnimatingFlag", "oncompletetarget", gameObject));
 		} else
 			DisableAnimatingFlag ();
 	}

@@ -31,8 +31,8 @@ public class ReplayingCharController : CharController {
 	new void Update () {
 		base.Update ();
 		_timeFromStart += Time.deltaTime;
-		// At most one tap is consumed per frame, so taps closer together than a frame fall behind.
-		if (_sp.gameState == Constants.GameState.GameRunning && userTapsTime.Count > 0 && _timeFromStart >= userTapsTime [0]) {
+		// Every tap whose time has come is consumed, however many fall within one frame.
+		while (_sp.gameState == Constants.GameState.GameRunning && userTapsTime.Count > 0 && _timeFromStart >= userTapsTime [0]) {
 			ChangeDirection ();
 			userTapsTime.RemoveAt (0);
 		}

@@ -56,9 +56,8 @@ public class RotateInfinit : MonoBehaviour
 			}
 			else
 			{
-				// Rotates by a per-frame angle that does not scale with frame time, so speed
-				// depends on frame rate.
-				transform.Rotate(new Vector3(0, 0, degreesSecond * Mathf.Sin(Time.time)));
+				// The speed swings with the sine of the time, scaled by frame time.
+				transform.Rotate(new Vector3(0, 0, degreesSecond * Mathf.Sin(Time.time) * Time.deltaTime));
 			}
 		}
 	}

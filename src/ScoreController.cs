@@ -25,9 +25,8 @@ public class ScoreController : MonoBehaviour
 		{
 			int lastScore = _score;
 			_score = value;
-			// Equal value only refreshes the text; a lower value is stored but the text is left
-			// unchanged.
-			if (lastScore == _score)
+			// An equal or lower value only refreshes the text; a higher one also pulses.
+			if (lastScore >= _score)
 			{
 				UpdateScore(false);
 			}

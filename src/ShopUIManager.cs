@@ -20,7 +20,7 @@ public class ShopUIManager : MonoBehaviour {
 
 	void Start ()
 	{
-		
+		UpdateSettingsButtonsSprites();
 	}
 
 	/// <summary>
@@ -58,7 +58,7 @@ public class ShopUIManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Icons only change through this method, so they show the persisted state only after a toggle.
+	/// Icons only change through this method, at Start and after each toggle.
 	/// </summary>
 	private void UpdateSettingsButtonsSprites()
 	{

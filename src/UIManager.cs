@@ -551,6 +551,7 @@ public class UIManager : MonoBehaviour
         {
             _soundManager.PlayButtonSound();
             _sp.TotalCoins -= price;
+            UpdateTotalCoinsText();
             Toolbox.Instance.powerupsManager.RefillButtonTimer((int)pbc.buttonIndex);
             powerDescCanvas.GetComponent<PowerDescController>().UpdateTimerAndPowers();
 

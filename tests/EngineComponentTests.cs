@@ -30,10 +30,7 @@ public class EngineComponentTests : World
 		RotateInfinit swing = Make<RotateInfinit>(r => { r.degreesSecond = 90f; r.changeDirectionOverTime = true; r.useSinus = false; r.period = 0.5f; });
 		RotateInfinit sinus = Make<RotateInfinit>(r => { r.degreesSecond = 90f; r.changeDirectionOverTime = true; });
 
-		Host.Frame();
-		Assert.Equal(90f * Mathf.Sin(Host.FrameTime), Angle(sinus.transform), 3);
-
-		Host.Run(0.5f - Host.FrameTime);
+		Host.Run(0.5f);
 		Assert.Equal(-45f, Angle(cw.transform), 0);
 		Assert.Equal(45f, Angle(ccw.transform), 0);
 		Assert.InRange(Angle(swing.transform), 43f, 47f);
@@ -41,6 +38,8 @@ public class EngineComponentTests : World
 		Host.Run(0.5f);
 		Assert.InRange(Angle(swing.transform), -4f, 4f);
 		Assert.Equal(-90f, Angle(cw.transform), 0);
+		// The sine speed over one second turns 90 * (1 - cos 1) degrees, at any frame rate.
+		Assert.InRange(Angle(sinus.transform), 41f, 43f);
 	}
 
 	[Fact]
@@ -102,7 +101,10 @@ public class EngineComponentTests : World
 		Assert.Equal(0.5f, cam.backgroundColor.r, 2);
 		Host.Run(0.6f);
 
+		fader.ChangeCameraColorTo(Color.black, 1f);
+		Host.Run(0.5f);
 		fader.ChangeCameraColorTo(Color.red, 0f);
+		Host.Frame();
 		Assert.Equal(Color.red, cam.backgroundColor);
 	}
 
@@ -202,6 +204,16 @@ public class EngineComponentTests : World
 		a.StopAnimatingNow();
 		Assert.Equal(new Vector3(-5f * 1920f / 1080f / 2f, -4f, 0f), a.transform.position);
 		Assert.True(later.enabled);
+
+		later.enabled = false;
+		a.innerSprite = new GameObject("Inner");
+		a.easeBackOutInnerSpr = true;
+		a.StopAnimatingNow();
+		Host.Run(0.1f);
+		Assert.False(later.enabled);
+		Host.Run(0.15f);
+		Assert.True(later.enabled);
+		Assert.Equal(0f, a.innerSprite.transform.position.y, 4);
 	}
 
 	[Fact]
@@ -230,8 +242,8 @@ public class EngineComponentTests : World
 		Assert.Equal(1f, score.transform.localScale.x, 3);
 		Assert.Equal(2, score.transform.childCount);
 
-		score.Score = 3;
-		Assert.Equal("12", bt.Text);
+		score.ResetScore();
+		Assert.Equal("0", bt.Text);
 
 		bt.xAlign = BitmapText.XAlignment.Center;
 		bt.Text = "12";
@@ -241,6 +253,10 @@ public class EngineComponentTests : World
 		Assert.Null(bt.charObjects[1]);
 		Assert.Equal(-1.05f, bt.charObjects[0].transform.localPosition.x, 4);
 		Assert.Equal(-0.25f, bt.charObjects[2].transform.localPosition.x, 4);
+
+		score.transform.localScale = new Vector3(2f, 2f, 1f);
+		bt.Text = "12";
+		Assert.Equal(0.7f, bt.charObjects[1].transform.position.x - bt.charObjects[0].transform.position.x, 4);
 	}
 
 	[Fact]

@@ -311,12 +311,9 @@ public class RoundTests : World
 		Host.Run(0.4f);
 		Assert.Equal(1, replay.movingDirection);
 		RunUntil(() => replay.userTapsTime.Count < 3, 0.1f);
-		Assert.Equal(-1, replay.movingDirection);
-		Assert.Equal(2, replay.userTapsTime.Count);
-		Host.Frame();
 		Assert.Equal(1, replay.movingDirection);
 		Assert.Single(replay.userTapsTime);
-		Host.Run(0.5f);
+		Host.Run(0.55f);
 		Assert.Equal(-1, replay.movingDirection);
 		Assert.Empty(replay.userTapsTime);
 		Assert.Equal(2f, replay.transform.position.x);
