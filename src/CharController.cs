@@ -68,12 +68,12 @@ public class CharController : MonoBehaviour {
 	}
 
 	public void SwitchToCharType(Constants.CharTypes charType) {
-		_anim.SetInteger("CharNumber", (int)charType);
+		_anim.SetInteger(Constants.kCharNumber, (int)charType);
 	}
 
 	public void SwitchToCharAction(Constants.CharAction charAction) {
 		currentCharAction = charAction;
-		_anim.SetInteger("CharAction", (int)charAction);
+		_anim.SetInteger(Constants.kCharAction, (int)charAction);
 
 		if ((charAction == Constants.CharAction.RunDown) || (charAction == Constants.CharAction.RunUp)) {
 			// The shield is synced only when bubbles were stopped, i.e. on the first run action
@@ -129,7 +129,7 @@ public class CharController : MonoBehaviour {
 			PlayBounceSound();
 			_inPO = true;
 		} else if (!coll.CompareTag ("Coin")) {
-			if (coll.CompareTag ("Shark")) {
+			if (coll.CompareTag (Constants.kSharkTag)) {
 				// An active shield absorbs one shark hit instead of ending the run.
 				if (!shield.activeSelf) {
 					System.Action charDead = OnCharDead;

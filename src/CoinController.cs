@@ -15,21 +15,21 @@ public class CoinController : MonoBehaviour {
 	}
 
 	public void Show() {
-		_anim.ResetTrigger("Down");
-		_anim.ResetTrigger("Catch");
+		_anim.ResetTrigger(Constants.kCoinDownAction);
+		_anim.ResetTrigger(Constants.kCoinCatchedAction);
 		// Earlier Down/Catch triggers are cleared so a stale one cannot fire after Up.
-		_anim.SetBool("Double", doubleCoin);
-		_anim.SetTrigger("Up");
+		_anim.SetBool(Constants.kCoinDoubleAction, doubleCoin);
+		_anim.SetTrigger(Constants.kCoinUpAction);
 		_activeAndVisible = true;
 	}
 
 	public void Hide() {
-		_anim.SetTrigger("Down");
+		_anim.SetTrigger(Constants.kCoinDownAction);
 		_activeAndVisible = false;
 	}
 
 	public void Catched() {
-		_anim.SetTrigger("Catch");
+		_anim.SetTrigger(Constants.kCoinCatchedAction);
 		_activeAndVisible = false;
 		Singleton<Toolbox>.Instance.soundManager.PlayCoinSound ();
 	}

@@ -32,9 +32,9 @@ public class GatesController : MonoBehaviour {
 		// Only the live player triggers gate animations; the replay character does not.
 		if (coll.CompareTag ("Player")) {
 			if (gatesSide == GatesSide.Up)
-				_anim.SetTrigger ("TouchUp");
+				_anim.SetTrigger (Constants.kGatesTouchUpAction);
 			else if (gatesSide == GatesSide.Down)
-				_anim.SetTrigger ("TouchDown");
+				_anim.SetTrigger (Constants.kGatesTouchDownAction);
 		}
 	}
 }
