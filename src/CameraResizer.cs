@@ -22,7 +22,7 @@ public class CameraResizer : MonoBehaviour {
 		if (refSizeSprite != null && refSizeSprite.sprite != null)
 		{
 
-			float width = refSizeSprite.bounds.size.x; ;
+			float width = refSizeSprite.bounds.size.x;
 			float height = refSizeSprite.bounds.size.y;
 
 			// Fits the sprite's width first: half-height = width / aspect / 2. If that would show

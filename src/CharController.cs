@@ -132,9 +132,8 @@ public class CharController : MonoBehaviour {
 			if (coll.CompareTag (Constants.kSharkTag)) {
 				// An active shield absorbs one shark hit instead of ending the run.
 				if (!shield.activeSelf) {
-					System.Action charDead = OnCharDead;
-					if (charDead != null)
-						charDead.Invoke ();
+					if (OnCharDead != null)
+						OnCharDead.Invoke ();
 				} else
 					ShieldCrashedActions (coll);
 			}
@@ -151,7 +150,7 @@ public class CharController : MonoBehaviour {
 		// The shark collider must carry an EnemyController or this throws.
 		coll.gameObject.GetComponent<EnemyController> ().FallDown ();
 		ChangeDirection ();
-		GameObject bubbleBlast = Instantiate (bubbleBlastPrefab, transform.position, Quaternion.identity) as GameObject;
+		GameObject bubbleBlast = Instantiate (bubbleBlastPrefab, transform.position, Quaternion.identity);
 		bubbleBlast.transform.parent = transform;
 		Singleton<Toolbox>.Instance.soundManager.PlayShieldBlastSound ();
 	}

@@ -55,9 +55,8 @@ public class EnemyController : MonoBehaviour {
 		this.fromPoint = fromPoint;
 		this.toPoint = toPoint;
 		transform.position = fromPoint;
-		string name = kMoveActionName;
 		// The tween name lets FallDown stop only this move.
-		Hashtable ht = iTween.Hash("position", toPoint, "time", moveTime, "easetype", iTween.EaseType.linear, "name", name);
+		Hashtable ht = iTween.Hash("position", toPoint, "time", moveTime, "easetype", iTween.EaseType.linear, "name", kMoveActionName);
 		iTween.MoveTo (this.gameObject, ht);
 	}
 

@@ -238,7 +238,7 @@ public class GameManager : MonoBehaviour
             ResetSpawnTime();
 
 
-            UnityEngine.Camera.main.transform.position = new Vector3(0f, 0f, -10f);
+            Camera.main.transform.position = new Vector3(0f, 0f, -10f);
 
             ShowGates();
             coinUpController.gameObject.SetActive(true);

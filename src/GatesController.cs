@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class GatesController : MonoBehaviour {
 
-	public GatesController.GatesSide gatesSide;
+	public GatesSide gatesSide;
 
 	private Animator _anim;
 
