@@ -3,7 +3,7 @@ using UnityEngine;
 public class Constants    
 {
     /// <summary>
-    /// GameManager, GameStartScreen and GameDead are the states from which a round may start.
+    /// GameStartScreen and GameDead are the states from which a round may start.
     /// </summary>
     public enum GameState
     {

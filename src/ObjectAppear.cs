@@ -78,12 +78,12 @@ public class ObjectAppear : MonoBehaviour {
 
 	private void OnAnimationgComplete() {
 		if (easeBackOutInnerSpr && innerSprite != null) {
-			float t1 = .1f;
-			float d1 = .2f;
-			iTween.MoveBy (innerSprite, iTween.Hash ("y", d1, "time", t1, "easetype", "easeOutQuad"));
-			// The second move is delayed by t1 so it starts after the first: 0.2 up over 0.1s,
-			// then 0.2 down, ending where it began.
-			iTween.MoveBy (innerSprite, iTween.Hash ("y", -d1, "time", t1, "easetype", "easeInQuad", "delay", t1, "oncomplete", "DisableAnimatingFlag", "oncompletetarget", gameObject));
+			float bounceTime = .1f;
+			float bounceHeight = .2f;
+			iTween.MoveBy (innerSprite, iTween.Hash ("y", bounceHeight, "time", bounceTime, "easetype", "easeOutQuad"));
+			// The second move is delayed by bounceTime so it starts after the first: 0.2 up over
+			// 0.1s, then 0.2 down, ending where it began.
+			iTween.MoveBy (innerSprite, iTween.Hash ("y", -bounceHeight, "time", bounceTime, "easetype", "easeInQuad", "delay", bounceTime, "oncomplete", "DisableAnimatingFlag", "oncompletetarget", gameObject));
 		} else
 			DisableAnimatingFlag ();
 	}

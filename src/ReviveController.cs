@@ -61,7 +61,7 @@ public class ReviveController : MonoBehaviour {
 	public void UpdateButtonsState() {
 		_buttonsNumber = 0;
 		reviveNumberText.text = (numberOfTryes - (_numberOfTry - 1)).ToString ();
-		// Past the last try the buttons are hidden and exit runs after timeTimeToWaitAtGameOver
+		// Past the last try the buttons are hidden and exit runs after timeToWaitAtGameOver
 		// seconds.
 		if (_numberOfTry > numberOfTryes) {
 			reviveCaption.SetActive (false);
